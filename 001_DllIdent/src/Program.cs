@@ -25,6 +25,7 @@ namespace DllIdent
             }
             else
             {
+                ShowHelp();
                 SetScanOptions();
                 ScanFiles();
                 returncode = OutputResults();

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 
 namespace DllIdent
@@ -30,6 +32,66 @@ namespace DllIdent
             this.errors = "";
             scantextidx = 0;
             format = 0;
+        }
+
+        /// <summary>
+        /// Fills scantext with one line for each module (*.dll, *.exe) in startdir and all its
+        /// subfolders. A folder that cannot be read is noted in errors and the scan goes on.
+        /// </summary>
+        public void ScanDir()
+        {
+            int numdirs = 0;
+            int numfiles = 0;
+            Int64 bytecount = 0;
+
+            try
+            {
+                m_DirIO.GetDirElementCount(new DirectoryInfo(startdir), ref numdirs, ref numfiles, ref bytecount);
+            }
+            catch
+            {
+                // ScanFolder notes the folder that cannot be read.
+            }
+
+            scantext = new string[numfiles];
+            scantextidx = 0;
+
+            ScanFolder(startdir);
+        }
+
+        private void ScanFolder(string dir)
+        {
+            FileInfo[] files = null;
+
+            try
+            {
+                foreach (string match in new string[] { "*.dll", "*.exe" })
+                {
+                    m_DirIO.GetMatchingFiles(ref files, match, dir);
+                    foreach (FileInfo file in files)
+                    {
+                        List<string> fields = new List<string>();
+
+                        if ((format & (int)ScanType.ShowVersion) != 0)
+                            fields.Add(FileVersionInfo.GetVersionInfo(file.FullName).FileVersion);
+                        if ((format & (int)ScanType.ShowFileName) != 0)
+                            fields.Add(file.FullName);
+                        if ((format & (int)ScanType.ShowDateModified) != 0)
+                            fields.Add(file.LastWriteTime.ToString());
+
+                        scantext[scantextidx++] = string.Join("\t", fields);
+                    }
+                }
+
+                foreach (DirectoryInfo subdir in new DirectoryInfo(dir).GetDirectories())
+                {
+                    ScanFolder(subdir.FullName);
+                }
+            }
+            catch (Exception e)
+            {
+                errors += string.Format("{0}: {1}\n", dir, e.Message);
+            }
         }
 
         public void OutputScanResults()
