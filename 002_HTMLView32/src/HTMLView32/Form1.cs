@@ -386,9 +386,15 @@ namespace HTMLView32
         }
         public void TabForward(string args)
         {
+            FileMapper32.Kernel32.PostMessage(m_hWnd, WM_KEYDOWN, 9, 0);
+            FileMapper32.Kernel32.PostMessage(m_hWnd, WM_KEYUP, 9, 0);
         }
         public void TabBack(string args)
         {
+            FileMapper32.Kernel32.PostMessage(m_hWnd, WM_KEYDOWN, 16, 0);
+            FileMapper32.Kernel32.PostMessage(m_hWnd, WM_KEYDOWN, 9, 0);
+            FileMapper32.Kernel32.PostMessage(m_hWnd, WM_KEYUP, 9, 0);
+            FileMapper32.Kernel32.PostMessage(m_hWnd, WM_KEYUP, 16, 0);
         }
 
         public void SetProduct(string args)

@@ -121,6 +121,12 @@ namespace HTMLView32
             return 0;
         }
 
+        // Returns the NUL-terminated ASCII command stored at DataOffset.
+        unsafe public static string MappedData()
+        {
+            return new string((sbyte*)(mem_buffer + (*piMap).DataOffset));
+        }
+
         unsafe public static void ClearDataReady()
         {
             if (mem_buffer != null)
