@@ -117,17 +117,17 @@ namespace DllIdent
         }
 
         /// <summary>
-        /// This appends each following argument, joined by a single space, until one starts with
-        /// '-' or the arguments run out. i is left on the last consumed argument so the caller's ix
-        /// += 1 lands on the next option. For example, "-d:C:\My" "Docs" "-s:v" gives "C:\My Docs",
-        /// with i on "Docs".
+        /// This appends each following argument, joined by a single space, until one is empty or
+        /// starts with '-' or the arguments run out. i is left on the last consumed argument so the
+        /// caller's ix += 1 lands on the next option. For example, "-d:C:\My" "Docs" "-s:v" gives
+        /// "C:\My Docs", with i on "Docs".
         /// </summary>
         static void ParseMultiLine(string[] args, ref int i, ref string strbuf)
         {
             for (int zz = i + 1; zz < args.Length; /* NOOP */ )
             {
-                if (args[zz][0] == '-')
-                {   /* multi line args stop at '-' */
+                if (args[zz].Length == 0 || args[zz][0] == '-')
+                {   /* multi line args stop at '-' or an empty arg */
                     break;
                 }
                 else
