@@ -162,8 +162,7 @@ namespace HTMLView32
             {
 
 
-                StreamReader sr = File.OpenText(inifname);
-
+                using (StreamReader sr = File.OpenText(inifname))
                 if (-1 != sr.Peek())
                 {
                     while (!sr.EndOfStream)
