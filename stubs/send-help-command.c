@@ -33,14 +33,15 @@ int main(int argc, char **argv)
 
     for (i = 1; i < argc; i++)
     {
-        /* iMap: DataOffset (UInt16) at 0, DataReady (byte) at 2, the command at DataOffset */
+        /* iMap: DataOffset (UInt16) at 0, DataReady (byte) at 2, the command at DataOffset.
+           A new buffer is ready once the viewer has set DataOffset. */
         uint16_t offset;
 
-        for (step = 0; map[2] != 0 && step < WAIT_STEPS; step++)
+        for (step = 0; (map[2] != 0 || (map[0] | map[1]) == 0) && step < WAIT_STEPS; step++)
             usleep(10000);
-        if (map[2] != 0)
+        if (map[2] != 0 || (map[0] | map[1]) == 0)
         {
-            fprintf(stderr, "the viewer did not take the last command\n");
+            fprintf(stderr, "the viewer is not ready or did not take the last command\n");
             return 1;
         }
         memcpy(&offset, (const void *)map, sizeof(offset));
