@@ -36,9 +36,7 @@ namespace HTMLView32
             {
                 if (args[0].Length > 0)
                 {
-                    String tmp = args[0];
-                    String endArg = tmp.TrimEnd(',');
-                    ModeNum = int.Parse(endArg);
+                    ModeNum = int.Parse(args[0].TrimEnd(','));
                 }
                 else
                 {
@@ -173,8 +171,7 @@ namespace HTMLView32
 
                         if ((inputString.Length > 0) && (inputString[0] != '#')) // NOT a comment // valid data
                         {
-                            string tmp = inputString;
-                            string[] data = tmp.Split(new char[] { ',' });
+                            string[] data = inputString.Split(new char[] { ',' });
                             int index = int.Parse(data[0]); // index is first listed
 
                             pageTable.Add(index, data[1]);
