@@ -111,7 +111,7 @@ namespace DllIdent
                     foreach (String file in scantext)
                     {
                         if (file != null)
-                            w.WriteLine(file.ToString());
+                            w.WriteLine(file);
                     }
                 }
             }
@@ -124,7 +124,7 @@ namespace DllIdent
                 foreach (String file in scantext)
                 {
                     if (file != null)
-                        Console.WriteLine(file.ToString());
+                        Console.WriteLine(file);
                 }
             }
         }
