@@ -37,7 +37,7 @@ namespace FileMapper32
         [StructLayout(LayoutKind.Sequential)]
         internal class SecurityAttributes
         {
-            UInt32 nLegnth = 12;
+            UInt32 nLength = 12;
             object lpSecurityDescriptor;
             [MarshalAs(UnmanagedType.VariantBool)]
             bool bInheritHandle = true;
